@@ -281,6 +281,8 @@ namespace Evnonex.Build.Engine
                         process.WaitForExit();
                     }
                 }
+                // Waits for the last redirected output, which can arrive after the process has exited.
+                process.WaitForExit();
                 string data = output.ToString() + Environment.NewLine + error.ToString();
                 _log += data;
                 Console.Write(data);

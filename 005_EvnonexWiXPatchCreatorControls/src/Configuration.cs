@@ -110,7 +110,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
         {
             get
             {
-                return Theme.Alfa;
+                return Theme.Evnonex;
             }
         }
         /// <summary>

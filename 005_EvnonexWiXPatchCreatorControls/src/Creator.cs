@@ -159,14 +159,6 @@ namespace Evnonex.WiX.PatchCreator.Controls
 
 
     }
-    public enum CreatorStatus
-    {
-        Idle,
-        CreatingPatch,
-        Aborted,
-        Finished,
-        Error
-    }
     public class CreatorStatusChangedEventArgs : EventArgs
     {
         public CreatorStatus Status { get; set; }

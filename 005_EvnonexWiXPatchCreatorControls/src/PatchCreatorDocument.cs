@@ -54,7 +54,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
         public static PatchCreatorDocument OpenDocument(string fileName)
         {
             XDocument xDoc;
-            XmlReaderSettings settings = new XmlReaderSettings() { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+            XmlReaderSettings settings = new XmlReaderSettings() { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, IgnoreWhitespace = true };
             using (XmlReader reader = XmlReader.Create(fileName, settings))
             {
                 xDoc = XDocument.Load(reader);

@@ -165,9 +165,8 @@ namespace Evnonex.WiX.PatchCreator
                                                 14,
                                                 Configuration.Instance.LicenseApplicationId);
 
-            // The result is always written to shared configuration; showAlways is not passed to
-            // the validator here.
-            Configuration.Instance.LicenseInfo = validator.GetActiveLicense(true, false);
+            // The result is always written to shared configuration.
+            Configuration.Instance.LicenseInfo = validator.GetActiveLicense(true, showAlways);
         }
 
         private void OpenBuyUrl()

@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Windows;
-using Evnonex.License.Activation.UI.ViewModel;
-using Evnonex.License.Activation.UI.Views;
 using Microsoft.Win32;
 
 namespace Evnonex.License.Activation
