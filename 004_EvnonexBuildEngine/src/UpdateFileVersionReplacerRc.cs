@@ -45,7 +45,7 @@ namespace Evnonex.Build.Engine
         private void SetStatement(string statement, Version version)
         {
             Content = Regex.Replace(Content, @"^(\s*" + statement + @"\s+)\d+\s*,\s*\d+\s*,\s*\d+\s*,\s*\d+",
-                m => m.Groups[1].Value + string.Format("{0},{1},{2},{3}", version.Major, version.Minor, version.Build, version.Revision),
+                m => m.Groups[1].Value + FormatVersion(version, "{0},{1},{2},{3}"),
                 RegexOptions.Multiline);
         }
     }
