@@ -152,7 +152,7 @@ namespace Evnonex.Build.Engine
             upgradeImageNode.SetAttribute("SourceFile", Path.Combine(_patchCreationParameters.UpgradeImageFolder, _patchCreationParameters.MsiFileName));
             // Takes the number after the last target Id. With 2 targets, those are 0000 and 0001
             // and this is 0002, so the Ids stay unique.
-            upgradeImageNode.SetAttribute("Id", string.Format(_targeIdFormat, guid, _patchCreationParameters.TargetImageFolders.Count + 1));
+            upgradeImageNode.SetAttribute("Id", string.Format(_targeIdFormat, guid, _patchCreationParameters.TargetImageFolders.Count));
 
             int i = 0;
             foreach (string targetImage in _patchCreationParameters.TargetImageFolders)

@@ -151,9 +151,10 @@ namespace Evnonex.WiX.PatchCreator.Controls
         {
             if (patchCreatorModel == null) return false;
 
-            // TargetImageFolders is not compared, so documents that differ only in target folders
-            // count as equal. Sequence uses Version's value equality, and two nulls are equal.
-            return this.MsiFileName == patchCreatorModel.MsiFileName &&
+            // TargetImageFolders must hold the same folders in the same order. Sequence uses
+            // Version's value equality, and two nulls are equal.
+            return System.Linq.Enumerable.SequenceEqual(this.TargetImageFolders, patchCreatorModel.TargetImageFolders) &&
+                    this.MsiFileName == patchCreatorModel.MsiFileName &&
                     this.UpgradeImageFolder == patchCreatorModel.UpgradeImageFolder &&
                     this.IncludeWholeFiles == patchCreatorModel.IncludeWholeFiles &&
                     this.AllowRemoval == patchCreatorModel.AllowRemoval &&

@@ -121,6 +121,8 @@ namespace Evnonex.Tests
             Assert.NotEqual(Path.GetDirectoryName(upgrade), Path.GetDirectoryName(target));
             Assert.Equal("Demo.msi", Path.GetFileName(upgrade));
             Assert.Equal("Demo.msi", Path.GetFileName(target));
+            Assert.Equal("0000", ((XmlElement)wxs.SelectSingleNode("//w:TargetImage", ns)).GetAttribute("Id"));
+            Assert.Equal("0001", ((XmlElement)wxs.SelectSingleNode("//w:UpgradeImage", ns)).GetAttribute("Id"));
             string log = File.ReadAllText(Path.Combine(_out, "DemoPatch.log"));
             Assert.Contains("administrative image of " + Path.Combine(_folder, "upgrade", "Demo.msi"), log);
             Assert.Contains("administrative image of " + Path.Combine(_folder, "target", "Demo.msi"), log);

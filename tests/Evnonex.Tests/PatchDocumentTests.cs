@@ -42,5 +42,16 @@ namespace Evnonex.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void ModelsWithOtherTargetFoldersAreNotEqual()
+        {
+            var edited = new PatchCreatorModel { MsiFileName = "product.msi", TargetImageFolders = new List<string> { @"C:\img\1.0", @"C:\img\1.5" } };
+            var saved = new PatchCreatorModel { MsiFileName = "product.msi", TargetImageFolders = new List<string> { @"C:\img\1.0" } };
+
+            Assert.False(edited.Equals(saved));
+            saved.TargetImageFolders = new List<string>(edited.TargetImageFolders);
+            Assert.True(edited.Equals(saved));
+        }
     }
 }
