@@ -377,9 +377,9 @@ namespace Evnonex.Build.Engine
             // /qn runs without any UI, so the build cannot hang on a dialog.
             startInfo.Arguments = "/a \"" + Path.Combine(srcFolder, msiFileName) + "\" /qn TARGETDIR=\"" + dscFolder + "\"";
 
-            // The exit code is ignored here. A failed extraction only shows up later, when the
-            // patch tools run.
-            this.RunProcess(startInfo);
+            // A failed extraction stops the build here rather than leaving an empty image folder.
+            int exitCodeMsiexec = this.RunProcess(startInfo);
+            if (exitCodeMsiexec != 0) { throw new EngineException(string.Format("Msiexec has exited with code {0} \r\n{1}", exitCodeMsiexec, _log)); }
             return dscFolder;
         }
 

@@ -169,9 +169,6 @@ namespace Evnonex.Build.Engine
             }
 
             _fileAttributes = File.GetAttributes(_file);
-            // Clears only the read-only flag so the write can succeed. SaveContentToFile sets it
-            // back.
-            File.SetAttributes(_file, _fileAttributes & ~FileAttributes.ReadOnly);
 
             return File.ReadAllText(_file);
         }
@@ -181,6 +178,9 @@ namespace Evnonex.Build.Engine
         /// </summary>
         private void SaveContentToFile(string content)
         {
+            // Clears only the read-only flag so the write can succeed, and only here, so a file
+            // that is not written keeps its attributes.
+            File.SetAttributes(_file, _fileAttributes & ~FileAttributes.ReadOnly);
             File.WriteAllText(_file, content);
             // Restores the original attributes, including read-only.
             File.SetAttributes(_file, _fileAttributes);

@@ -35,8 +35,8 @@ namespace Evnonex.WiX.PatchCreator.Controls
         }
         public void Create(PatchCreatorDocument doc)
         {
-            // Calls are ignored unless the status is Idle. CreateProc only raises StatusChanged
-            // and never sets _status, so this guard depends on _status staying Idle.
+            // Calls are ignored unless the status is Idle. It is CreatingPatch from here until
+            // CreateProc is done with the fields below.
             if (_status != CreatorStatus.Idle) return;
             // The target folder list is copied, so later edits to the document do not reach a
             // running build.
@@ -71,6 +71,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
             // folder.
             _msimspLog = Path.Combine(doc.PatchCreatorModel.OutFolder, doc.PatchCreatorModel.PatchFileName + "msimsp.log");
             _patchFile = Path.Combine(doc.PatchCreatorModel.OutFolder, doc.PatchCreatorModel.PatchFileName);
+            _status = CreatorStatus.CreatingPatch;
             _creatorThread = new Thread(CreateProc);
             _creatorThread.SetApartmentState(ApartmentState.STA);
             _creatorThread.Start();
@@ -152,6 +153,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
 
                     }
                 }
+                _status = CreatorStatus.Idle;
             }
 
         }

@@ -205,7 +205,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
 
         /// <summary>
         /// Set only by VmToDoc when fields differ from the document, and cleared after a successful
-        /// save or a reset. It is a plain property, so it raises no change notice; the
+        /// save, a reset or an open. It is a plain property, so it raises no change notice; the
         /// DocumentStatusChanged event carries it instead.
         /// </summary>
         public bool CurrentDocumentChanged { get; set; }
@@ -388,8 +388,10 @@ namespace Evnonex.WiX.PatchCreator.Controls
                 return;
 
             // The document is replaced before the fields are filled, so DocToVm's setters can't
-            // mark it as changed; the flag stays as it was.
+            // mark it as changed, and the flag is cleared: edits the user chose not to save are
+            // gone with the old document.
             _currentDoc = PatchCreatorDocument.OpenDocument(file);
+            CurrentDocumentChanged = false;
             OnDocumentStatusChanged();
             DocToVm(_currentDoc);
         }
@@ -436,8 +438,8 @@ namespace Evnonex.WiX.PatchCreator.Controls
         }
 
         /// <summary>
-        /// Returns false only when the user cancels the save prompt; the caller should then keep
-        /// the screen open.
+        /// Returns false when the user cancels the save prompt or the save; the caller should then
+        /// keep the screen open.
         /// </summary>
         public bool RequestClose()
         {
@@ -540,7 +542,8 @@ namespace Evnonex.WiX.PatchCreator.Controls
         }
 
         /// <summary>
-        /// Returns Cancel only when the user cancels. Yes, No and the no-prompt case all give OK.
+        /// Returns Cancel when the user cancels, or when the changes are still unsaved after the
+        /// save, e.g. because the file dialog was cancelled. Otherwise OK.
         /// </summary>
         private DialogResult UpdateDocumentAndSave(bool askUser)
         {
@@ -562,9 +565,9 @@ namespace Evnonex.WiX.PatchCreator.Controls
             }
             
             // Reached on Yes, when no prompt was needed, or when askUser is false. SaveDocument
-            // itself writes only when the changed flag is set.
+            // itself writes only when the changed flag is set, and clears it when the write is done.
             SaveDocument();
-            return DialogResult.OK;
+            return CurrentDocumentChanged ? DialogResult.Cancel : DialogResult.OK;
         }
 
         /// <summary>
@@ -600,8 +603,8 @@ namespace Evnonex.WiX.PatchCreator.Controls
                                       EnvironmentWorkingFolder = EnvironmentWorkingFolder
                                   };
 
-            // Sets the flag but never clears it; only a save or NewDocument clears it. Undoing an
-            // edit by hand still counts as a change.
+            // Sets the flag but never clears it; only a save, NewDocument or OpenDocument clears it.
+            // Undoing an edit by hand still counts as a change.
             if (!model.Equals(doc.PatchCreatorModel))
                 CurrentDocumentChanged = true;
             doc.PatchCreatorModel = model;

@@ -152,7 +152,7 @@ namespace Costura
       
       foreach (var libName in assembly.GetManifestResourceNames())
       {
-        if (!libName.EndsWith(".dll") || !libName.StartsWith("costura" + platform + "."))
+        if (!(libName.EndsWith(".dll") || libName.EndsWith(".dll.zip")) || !libName.StartsWith("costura" + platform + "."))
           continue;
         
         var assemblyName = libName.Substring(10);
