@@ -19,8 +19,8 @@ namespace Evnonex.Base.Documents
         protected abstract String GetDocumentTypeVersion();
         protected abstract String GetDocumentTypeName();
         protected abstract String GetDocumentFileExtension();
-        protected abstract String GetDocumentDefaultFilenName();
-        protected abstract String GetDocumentdefaultFileFilter();
+        protected abstract String GetDocumentDefaultFileName();
+        protected abstract String GetDocumentDefaultFileFilter();
 
         public String PathFileName
         {
@@ -52,7 +52,7 @@ namespace Evnonex.Base.Documents
 
         public bool Save()
         {
-            return ( this.SaveProvideDefaultFilename( GetDocumentDefaultFilenName() ) );
+            return ( this.SaveProvideDefaultFilename( GetDocumentDefaultFileName() ) );
         }
 
         public bool Save(String fileName)
@@ -75,7 +75,7 @@ namespace Evnonex.Base.Documents
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
                 saveFileDialog.DefaultExt = this.GetDocumentFileExtension();
                 saveFileDialog.FileName = defaultFileName;
-                saveFileDialog.Filter = this.GetDocumentdefaultFileFilter();
+                saveFileDialog.Filter = this.GetDocumentDefaultFileFilter();
                 if ((bool) ( saveFileDialog.ShowDialog() == true ) )
                 {
                     _fileName = saveFileDialog.FileName;
@@ -87,28 +87,28 @@ namespace Evnonex.Base.Documents
             }
             // The XML is built in memory before the file is touched, so a serialization failure
             // leaves any existing file unchanged.
-            XDocument xmlDocumentMetadatum = new XDocument();
-            using (XmlWriter xw = xmlDocumentMetadatum.CreateWriter())
+            XDocument xmlDocument = new XDocument();
+            using (XmlWriter xw = xmlDocument.CreateWriter())
             {
                 // The runtime type is used so that the derived class's members are written as
                 // well.
                 DataContractSerializer dcs = new DataContractSerializer(this.GetType());
                 dcs.WriteObject(xw, this); 
             }
-            xmlDocumentMetadatum.Save(_fileName); 
+            xmlDocument.Save(_fileName); 
             return true;
         }
 
         public bool SaveAs()
         {
-            return SaveAs(GetDocumentDefaultFilenName());
+            return SaveAs(GetDocumentDefaultFileName());
         }
         public bool SaveAs(String defaultFilename)
         {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.DefaultExt = this.GetDocumentFileExtension();
             saveFileDialog.FileName = defaultFilename;
-            saveFileDialog.Filter = this.GetDocumentdefaultFileFilter();
+            saveFileDialog.Filter = this.GetDocumentDefaultFileFilter();
             // The path is replaced before saving. If the save then fails, the document still
             // points at the new path.
             if ((bool)(saveFileDialog.ShowDialog() == true))
@@ -123,7 +123,7 @@ namespace Evnonex.Base.Documents
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.DefaultExt = this.GetDocumentFileExtension();
-            openFileDialog.Filter = this.GetDocumentdefaultFileFilter();
+            openFileDialog.Filter = this.GetDocumentDefaultFileFilter();
              // The dialog result is ignored. If the user cancels, the returned name is empty, and
              // no file is loaded here.
              openFileDialog.ShowDialog();
@@ -133,13 +133,13 @@ namespace Evnonex.Base.Documents
         public override String ToString()
         {
             // This produces the same XML that Save writes to disk.
-            XDocument xmlDocumentMetadatum = new XDocument();
-            using (XmlWriter xw = xmlDocumentMetadatum.CreateWriter())
+            XDocument xmlDocument = new XDocument();
+            using (XmlWriter xw = xmlDocument.CreateWriter())
             {
                 DataContractSerializer dcs = new DataContractSerializer(this.GetType());
                 dcs.WriteObject(xw, this);
             }
-            return (xmlDocumentMetadatum.ToString());
+            return (xmlDocument.ToString());
         }
     }
 

@@ -94,7 +94,7 @@ namespace Evnonex.Base.UI
         }
 
         /// <summary>
-        /// Creates the resource directionaries.
+        /// Creates the resource dictionaries.
         /// </summary>
         private void InitializeResourceDictionaries()
         {

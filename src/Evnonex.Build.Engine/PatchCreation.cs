@@ -16,7 +16,7 @@ namespace Evnonex.Build.Engine
         /// Joins a prefix with a four-digit counter. An empty prefix and 3 give "0003"; 12 gives
         /// "0012".
         /// </summary>
-        private const string _targeIdFormat = "{0}{1:0000}";
+        private const string _targetIdFormat = "{0}{1:0000}";
 
         private PatchCreationParameters _patchCreationParameters;
         private PatchCreationEnvironmentParameters _patchEnvParameters;
@@ -105,8 +105,8 @@ namespace Evnonex.Build.Engine
         {            
             // The prefix is empty, so every Id is just the padded number: targets are 0000..n-1
             // and the upgrade image is n.
-            string guid = "";
-            string target = string.Format(_targeIdFormat, guid, 0);
+            string idPrefix = "";
+            string target = string.Format(_targetIdFormat, idPrefix, 0);
             
             XmlDocument doc = new XmlDocument();
             XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", "");
@@ -152,7 +152,7 @@ namespace Evnonex.Build.Engine
             upgradeImageNode.SetAttribute("SourceFile", Path.Combine(_patchCreationParameters.UpgradeImageFolder, _patchCreationParameters.MsiFileName));
             // Takes the number after the last target Id. With 2 targets, those are 0000 and 0001
             // and this is 0002, so the Ids stay unique.
-            upgradeImageNode.SetAttribute("Id", string.Format(_targeIdFormat, guid, _patchCreationParameters.TargetImageFolders.Count));
+            upgradeImageNode.SetAttribute("Id", string.Format(_targetIdFormat, idPrefix, _patchCreationParameters.TargetImageFolders.Count));
 
             int i = 0;
             foreach (string targetImage in _patchCreationParameters.TargetImageFolders)
@@ -161,7 +161,7 @@ namespace Evnonex.Build.Engine
                 targetImageNode.SetAttribute("SourceFile", Path.Combine(targetImage, _patchCreationParameters.MsiFileName));
                 // Order starts at zero and follows the list order of TargetImageFolders.
                 targetImageNode.SetAttribute("Order", i.ToString());
-                targetImageNode.SetAttribute("Id", string.Format(_targeIdFormat, guid, i));
+                targetImageNode.SetAttribute("Id", string.Format(_targetIdFormat, idPrefix, i));
                 targetImageNode.SetAttribute("IgnoreMissingFiles", _patchCreationParameters.IgnoreMissingFiles ? "yes" : "no");
                 upgradeImageNode.AppendChild(targetImageNode);
                 ++i;

@@ -22,18 +22,18 @@ namespace Evnonex.Build.Engine
     
     #endregion
 
-    #region Contructors
+    #region Constructors
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Evnonex.Build.Engine.UpdateFileVersion" /> class.
         /// </summary>
         /// <param name="file">File.</param>
-        /// <param name="upateFileVersionOptions">Update fileversion options.</param>
+        /// <param name="updateFileVersionOptions">Update fileversion options.</param>
         /// <param name="fileVersionFormat">File version string format.</param>
         /// <param name="productVersionFormat">Product version string format.</param>
-        public UpdateFileVersion(string file, UpdateFileVersionOptions upateFileVersionOptions,  string fileVersionFormat, string productVersionFormat)
+        public UpdateFileVersion(string file, UpdateFileVersionOptions updateFileVersionOptions,  string fileVersionFormat, string productVersionFormat)
         {
-            _updateFileVersionOptions = upateFileVersionOptions;
+            _updateFileVersionOptions = updateFileVersionOptions;
             _file = file;
             _fileVersionFormat = fileVersionFormat;
             _productVersionFormat = productVersionFormat;
@@ -119,7 +119,7 @@ namespace Evnonex.Build.Engine
                 doc.XmlResolver = null;
                 doc.LoadXml(content);
 
-                // Weix XmlNamespace was bound to a different prefix 
+                // WiX XmlNamespace was bound to a different prefix 
                 // than the one used in the original document.
                 // Take care about it: 
                 System.Xml.XmlNamespaceManager nsmgr = new System.Xml.XmlNamespaceManager(doc.NameTable);

@@ -28,7 +28,7 @@ namespace Evnonex.Build.Engine
 
     #endregion
 
-    #region Contructors
+    #region Constructors
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Evnonex.Build.Engine.UpdateFileVersionReplacer" /> class.

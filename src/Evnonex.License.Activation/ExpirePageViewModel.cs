@@ -37,9 +37,9 @@ namespace Evnonex.License.Activation
     /// <summary>
     /// The dialog view model's LocalizationStrings must be set before this runs.
     /// </summary>
-    public ExpirePageViewModel(ExpireDialogViewModel expireDialogViewmModel)
+    public ExpirePageViewModel(ExpireDialogViewModel expireDialogViewModel)
     {
-      _expireDlgVm = expireDialogViewmModel;
+      _expireDlgVm = expireDialogViewModel;
 
       loc_EnterLicense = _expireDlgVm.LocalizationStrings.EnterLicense;
       loc_BuyNow = _expireDlgVm.LocalizationStrings.BuyNow;

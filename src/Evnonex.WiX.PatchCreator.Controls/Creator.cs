@@ -182,12 +182,12 @@ namespace Evnonex.WiX.PatchCreator.Controls
     /// <summary>
     /// Carries the document name and whether it has unsaved changes.
     /// </summary>
-    public class DocumentStatusChangedChangedEventArgs : EventArgs
+    public class DocumentStatusChangedEventArgs : EventArgs
     {
         public string DocumentName { get; set; }
         public bool Unsaved { get; set; }
 
-        public DocumentStatusChangedChangedEventArgs(string documentName, bool unsaved)
+        public DocumentStatusChangedEventArgs(string documentName, bool unsaved)
             : base()
         {
             DocumentName = documentName;

@@ -31,12 +31,12 @@ namespace Evnonex.WiX.PatchCreator.Controls
             return (string)Configuration.Instance.Resources["loc_fileExtension"];
         }
 
-        protected override string GetDocumentDefaultFilenName()
+        protected override string GetDocumentDefaultFileName()
         {
             return @"PatchCreatorDocument";
 
         }
-        protected override string GetDocumentdefaultFileFilter()
+        protected override string GetDocumentDefaultFileFilter()
         {
             return (string)Configuration.Instance.Resources["loc_fileExtensionName"];
         }

@@ -44,7 +44,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
 
         #region Events
 
-        public delegate void DocumentStatusChangedEventHandler(object sender, DocumentStatusChangedChangedEventArgs e);
+        public delegate void DocumentStatusChangedEventHandler(object sender, DocumentStatusChangedEventArgs e);
         public event DocumentStatusChangedEventHandler DocumentStatusChanged;
 
         #endregion
@@ -642,7 +642,7 @@ namespace Evnonex.WiX.PatchCreator.Controls
         private void OnDocumentStatusChanged()
         {
             if (DocumentStatusChanged != null)
-                DocumentStatusChanged(this, new DocumentStatusChangedChangedEventArgs(_currentDoc.FileNameWithoutExtension, CurrentDocumentChanged));
+                DocumentStatusChanged(this, new DocumentStatusChangedEventArgs(_currentDoc.FileNameWithoutExtension, CurrentDocumentChanged));
         }
 
         #endregion
