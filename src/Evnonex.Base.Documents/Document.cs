@@ -76,7 +76,7 @@ namespace Evnonex.Base.Documents
                 saveFileDialog.DefaultExt = this.GetDocumentFileExtension();
                 saveFileDialog.FileName = defaultFileName;
                 saveFileDialog.Filter = this.GetDocumentDefaultFileFilter();
-                if ((bool) ( saveFileDialog.ShowDialog() == true ) )
+                if (saveFileDialog.ShowDialog() == true)
                 {
                     _fileName = saveFileDialog.FileName;
                 }
@@ -111,7 +111,7 @@ namespace Evnonex.Base.Documents
             saveFileDialog.Filter = this.GetDocumentDefaultFileFilter();
             // The path is replaced before saving. If the save then fails, the document still
             // points at the new path.
-            if ((bool)(saveFileDialog.ShowDialog() == true))
+            if (saveFileDialog.ShowDialog() == true)
             {
                 _fileName = saveFileDialog.FileName;
                 return (this.Save());

@@ -249,9 +249,8 @@ namespace Evnonex.Base.UI
             resources.Source = new Uri("pack://application:,,,/Evnonex.Base.UI;component/Resources/StringResources.xaml");
             // Each key must exist in the resource file and hold a string; a missing key yields
             // null and a non-string value makes the cast throw.
-            var localizationStrings = new LocalizationStrings((string)resources["loc_Ok"], (string)resources["loc_Cancel"], (string)resources["loc_Abort"], (string)resources["loc_Retry"],
+            return new LocalizationStrings((string)resources["loc_Ok"], (string)resources["loc_Cancel"], (string)resources["loc_Abort"], (string)resources["loc_Retry"],
                 (string)resources["loc_Ignore"], (string)resources["loc_Yes"], (string)resources["loc_No"]);
-            return localizationStrings;
         }
 
         /// <summary>

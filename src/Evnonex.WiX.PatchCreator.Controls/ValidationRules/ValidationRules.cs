@@ -79,7 +79,7 @@ namespace Evnonex.WiX.PatchCreator.Controls.ValidationRules
             {
                 // Constructed only so the constructor throws on bad input; the parsed value is
                 // discarded.
-                Version version = new Version(v);
+                new Version(v);
             }
             catch
             {
