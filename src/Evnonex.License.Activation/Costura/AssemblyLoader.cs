@@ -10,9 +10,9 @@ namespace Costura
   internal static class AssemblyLoader
   {
     [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-    public static extern bool MoveFileEx(string p0, string p1, int p2);
+    public static extern bool MoveFileEx(string existingFileName, string newFileName, int flags);
     [System.Runtime.InteropServices.DllImport("kernel32.dll")]
-    private static extern System.IntPtr LoadLibrary(string p0);
+    private static extern System.IntPtr LoadLibrary(string fileName);
     public static System.Reflection.Assembly ReadExistingAssembly(string name) {
       var currentDomain = System.AppDomain.CurrentDomain;
       var assemblies = currentDomain.GetAssemblies();
